@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -24,4 +25,16 @@ public class Harness
     }
 
     public string Text { get { return Output.ToString(); } }
+
+    /// <summary>Runs host commands, as typed into the program.</summary>
+    public Harness Do(params string[] commands)
+    {
+        foreach (string c in commands) Program.Run(c);
+        return this;
+    }
+
+    public static T Find<T>() where T : Component
+    {
+        return (T)Object.FindObjectOfType(typeof(T));
+    }
 }

@@ -35,12 +35,12 @@ public class UIButton : AutoSpriteBase
 
 public class UIPanel : MonoBehaviour
 {
-    public void BringIn()
+    public virtual void BringIn()
     {
         gameObject.SetActiveRecursively(true);
         Engine.Print("panel in: " + name);
     }
-    public void Dismiss()
+    public virtual void Dismiss()
     {
         if (!gameObject.active) return;
         gameObject.SetActiveRecursively(false);

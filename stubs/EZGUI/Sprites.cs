@@ -48,7 +48,7 @@ public class SpriteText : MonoBehaviour
             value = value ?? string.Empty;
             if (value == text) return;
             text = value;
-            Engine.Print("text " + name + ": " + value.Replace("\n", " / "));
+            Engine.Print("text " + name + " = \"" + value.Replace("\n", " / ") + "\"");
         }
     }
     public void SetColor(Color c) { color = c; }

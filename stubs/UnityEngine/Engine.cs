@@ -282,7 +282,14 @@ namespace UnityEngine
             if (m == null) return false;
             object result;
             try { result = m.Invoke(c, m.GetParameters().Length == 1 ? new[] { value } : null); }
-            catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); throw; }
+            catch (TargetInvocationException e)
+            {
+                // As the engine does: the exception is logged and the other scripts carry on.
+                Exception inner = e.InnerException;
+                string at = inner.StackTrace == null ? "" : inner.StackTrace.Split('\n')[0].Trim();
+                Print("exception: " + inner.GetType().Name + ": " + inner.Message + " " + at);
+                return true;
+            }
             if (result is IEnumerator routine) StartCoroutine((MonoBehaviour)c, routine);
             return true;
         }
