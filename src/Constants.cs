@@ -53,8 +53,8 @@ public static class Constants
 /// </summary>
 public static class ACHIEVEMENT_REQUIREMENT
 {
-    public const float PARAM_NEEDED_FOR_BIGAIR = 2.8f;
-    public const float PARAM_NEEDED_FOR_LONGAIR = 1.05f;
+    public const float PARAM_NEEDED_FOR_BIGAIR = 2.6f;
+    public const float PARAM_NEEDED_FOR_LONGAIR = 1.0f;
     public const float PARAM_NEEDED_FOR_POGO = 5f;
     public const float PARAM_NEEDED_FOR_SPIN_DOCTOR = 3f;
     public const float PARAM_NEEDED_FOR_LONG_MANUAL = 5f;
