@@ -26,7 +26,7 @@ public static partial class Scenes
         foreach (BIKE_SPRITE_ANIM a in anims)
         {
             string n = a.ToString();
-            int frames = a == BIKE_SPRITE_ANIM.IDLE ? 15 : n.EndsWith("MIDDLE") ? 6 : a == BIKE_SPRITE_ANIM.COMPRESS ? 3 : n.StartsWith("FLIP") ? 4 : 5;
+            int frames = a == BIKE_SPRITE_ANIM.IDLE ? 15 : n.EndsWith("MIDDLE") ? 6 : a == BIKE_SPRITE_ANIM.COMPRESS || a == BIKE_SPRITE_ANIM.JUMP ? 3 : n.StartsWith("FLIP") ? 4 : 5;
             super.anims[(int)a] = new SuperSpriteAnim { name = n, index = (int)a, frames = frames, CurrentSprite = b.packed };
         }
         b.sprite = spriteGo.AddComponent<BikeSprite>();
@@ -231,6 +231,7 @@ public static partial class Scenes
         if (typeof(T).GetField("pbfButton") != null)
             foreach (string look in new[] { "None", "Left", "Right", "Center" })
                 typeof(T).GetField("pbfPressed" + look + "Sprite").SetValue(input, Mark("Pad " + look, (UIButton)typeof(T).GetField("pbfButton").GetValue(input)));
+        input.controlPanel.gameObject.SetActiveRecursively(false);
         return input;
     }
 

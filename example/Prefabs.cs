@@ -100,6 +100,7 @@ public static partial class Scenes
             scene.dialogueType = speakers[i];
             scene.fireworks = scene.confetti = ending && i == 2;
             Sprite<PackedSprite>("Picture", scene.transform, null).gameObject.AddComponent<TimedFadeSprite>();
+            scene.gameObject.SetActiveRecursively(false);
             group.cutScenes[i] = scene;
         }
         return root;

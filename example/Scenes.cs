@@ -71,6 +71,7 @@ public static partial class Scenes
         UIPanel panel = Add<UIPanel>(name, parent, 0f, 0f, false);
         foreach (string t in texts) Text(t, panel.transform, cam);
         for (int i = 0; i < buttons.Length; i++) Button(buttons[i], panel.transform, cam, -4f + 2f * i, -3f);
+        panel.gameObject.SetActiveRecursively(false);
         return panel;
     }
 
@@ -108,6 +109,7 @@ public static partial class Scenes
         preloader.cutsceneManager = UnityEngine.Object.FindObjectOfType(typeof(CutSceneManager)) as CutSceneManager;
         preloader.loadingScreen = Obj("Loading Screen", null, 0f, 0f, false);
         Text("Loading", preloader.loadingScreen.transform, main).Text = "Loading...";
+        preloader.loadingScreen.SetActiveRecursively(false);
         UIPanel Screen(string n) { UIPanel p = Panel("Loading Screen " + n, preloader.transform, main, new[] { "Tip" }); return p; }
         preloader.generalPreloadScreens = new[] { Screen("General 1"), Screen("General 2") };
         preloader.storyPreloadScreen = Screen("Story");

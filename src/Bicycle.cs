@@ -5,8 +5,8 @@ using UnityEngine;
 /// flipped, -x. Pedal speeds it up to topSpeed, brake and friction slow it; a jump from compress leaves the
 /// ground and gravity brings it back. Tricks start only in the air, and a trick still playing (or a flip not
 /// rotated round) at touch-down is a crash. Grinds happen only on a rail the map holds (a trigger named "Rail").
-/// Tilt leans it: in the air it rotates (unless the mode balances it automatically), on the ground it rides a
-/// manual or an endo. Inputs are taken only while the GameMaster accepts them, and it stands still while the
+/// Tilt leans it, unless the mode balances it automatically (EASY): in the air it rotates, each full turn a flip,
+/// on the ground it rides a manual or an endo. Inputs are taken only while the GameMaster accepts them, and it stands still while the
 /// GameMaster halts it. Effects go through SpecialFX, each also flagged in GhostRun.dataHolder for the recording.
 /// </summary>
 public class Bicycle : MonoBehaviour
@@ -24,7 +24,7 @@ public class Bicycle : MonoBehaviour
     public float brakeDeceleration = 16f;
     public float friction = 1.5f;
     public float topSpeed = 12f;
-    public float jumpSpeed = 8f;
+    public float jumpSpeed = 9f;
     public float jumpSpeedPerSpeed = 0.25f;
     public float gravity = 20f;
     public float wheelRadius = 0.35f;
@@ -45,6 +45,8 @@ public class Bicycle : MonoBehaviour
     static GameMaster GM { get { return GameMasterX.HasInstance() ? GameMasterX.Instance() : null; } }
     bool Accepting { get { return GM != null && GM.CanAcceptPlayerInput(); } }
     float Direction { get { return flipped ? -1f : 1f; } }
+    /// <summary>The tilt that leans the bike: none where the mode balances it automatically (EASY).</summary>
+    float Lean { get { return GM == null || GM.GetUseAutoBalance() ? 0f : tilt; } }
 
     public void Enable() { gameObject.SetActiveRecursively(true); }
 
@@ -234,8 +236,8 @@ public class Bicycle : MonoBehaviour
     public bool IsJumping() { return jumpingTimer > 0f; }
     public bool IsPedaling() { return grounded && inputPedal && Accepting; }
     public bool IsCompressing() { return grounded && inputCompress && Accepting; }
-    public bool IsLeaningForward() { return IsAirBorne() && tilt > airLeanThreshold; }
-    public bool IsLeaningBackward() { return IsAirBorne() && tilt < -airLeanThreshold; }
+    public bool IsLeaningForward() { return IsAirBorne() && Lean > airLeanThreshold; }
+    public bool IsLeaningBackward() { return IsAirBorne() && Lean < -airLeanThreshold; }
     public bool IsAirBorne() { return !grounded && !grinding; }
     public bool IsStationary() { return forcedStationary || grounded && stillTime > 1f; }
 
@@ -299,7 +301,7 @@ public class Bicycle : MonoBehaviour
             }
             speed = Toward(speed, 0f, (accept && inputBrake ? brakeDeceleration : 0f) * dt + friction * dt);
             v.y = 0f;
-            RideLean(accept && tilt < -groundLeanThreshold && speed > 1f, accept && tilt > groundLeanThreshold && speed > 1f, dt);
+            RideLean(accept && Lean < -groundLeanThreshold && speed > 1f, accept && Lean > groundLeanThreshold && speed > 1f, dt);
             if (groundTrick == BIKE_TRICK.NONE && bikeTrick.HasCombo()) bikeTrick.AwardCombo(true);
             bool still = Mathf.Abs(speed) < 0.01f && !(accept && (inputPedal || inputCompress || inputTrick || inputGrind));
             stillTime = still ? stillTime + dt : 0f;
@@ -311,7 +313,7 @@ public class Bicycle : MonoBehaviour
             topY = Mathf.Max(topY, transform.position.y);
             if (transform.position.y + v.y * dt < groundHeight) v.y = (groundHeight - transform.position.y) / dt;
             if (GM.GetUseAutoBalance() || !accept) airRotation = Toward(airRotation, Mathf.Round(airRotation / 360f) * 360f, airRotationSpeed * dt);
-            else airRotation -= tilt * airRotationSpeed * dt;
+            else airRotation -= Lean * airRotationSpeed * dt;
             CountFlips();
         }
         v.x = speed * Direction;

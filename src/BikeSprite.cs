@@ -39,6 +39,7 @@ public class BikeSprite : MonoBehaviour {
 			    || curAnim.index == (int)BIKE_SPRITE_ANIM.PEDAL 
 			    || curAnim.index == (int)BIKE_SPRITE_ANIM.AIRIDLE 
 			    || curAnim.index == (int)BIKE_SPRITE_ANIM.STATIONARY_MIDDLE 
+			    || curAnim.index == (int)BIKE_SPRITE_ANIM.GRIND_START 
 			    || curAnim.index == (int)BIKE_SPRITE_ANIM.GRIND_MIDDLE 
 			    || curAnim.index == (int)BIKE_SPRITE_ANIM.THREESIXTY_MIDDLE
 			    || curAnim.index == (int)BIKE_SPRITE_ANIM.BARSPIN_MIDDLE

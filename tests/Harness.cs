@@ -50,10 +50,10 @@ public class Harness
 
     public static GameMaster GM { get { return GameMasterX.Instance(); } }
 
-    /// <summary>From standing: pedal for a while, then a compress and a jump at speed.</summary>
+    /// <summary>On the simplified buttons (EASY): hold Jump to pedal and compress, let go to jump.</summary>
     public Harness RideAndJump(float pedalSeconds = 1.5f)
     {
-        return Do("press Pedal", "wait " + pedalSeconds, "press Jump", "wait 0.1", "release Jump", "wait 0.05");
+        return Do("press Jump", "wait " + pedalSeconds, "release Jump", "wait 0.05");
     }
 
     public static T Find<T>() where T : Component

@@ -38,7 +38,7 @@ public class ScreenTests
 
         h.Do("tap Restart", "wait 0.5");
         Assert.EndsWith("text Countdown = \"3\"", h.Text.Trim());
-        h.Do("tap Pause", "wait 0.1", "wait 3.5", "tap Menu", "wait 0.1");
+        h.Do("wait 3", "tap Pause", "wait 0.1", "tap Menu", "wait 0.1");
         Assert.Equal(1, Engine.LoadedLevel);
     }
 
@@ -82,7 +82,7 @@ public class ScreenTests
         Assert.Equal("NonFatalCrash", Harness.Find<SpecialFX>().lastFX);
         Assert.Contains("Lost: Tabletop", h.Text);
 
-        h.Do("wait 2");
+        h.Do("press Jump", "wait 2.5");
         Assert.True(gm.playerBMX.transform.position.x > 18f);
         Assert.Equal(3, gm.GetNumLives());
 
