@@ -97,6 +97,8 @@ public static partial class Scenes
     static void BuildPreloader()
     {
         Add<UIManager>("UIManager", null);
+        Add<UniversalSpriteAtlasLoader>("UniversalSpriteAtlasLoader", null);
+        Add<UniversalSpriteTextSizer>("UniversalSpriteTextSizer", null);
         Camera main = MakeCamera("Main Camera", 0f, "MainCamera");
         CutSceneParticles particles = Add<CutSceneParticles>("Cut Scene Particles", null);
         particles.fireworks = Add<ParticleSystem>("Fireworks", particles.transform);

@@ -284,14 +284,24 @@ namespace UnityEngine
             try { result = m.Invoke(c, m.GetParameters().Length == 1 ? new[] { value } : null); }
             catch (TargetInvocationException e)
             {
-                // As the engine does: the exception is logged and the other scripts carry on.
-                Exception inner = e.InnerException;
-                string at = inner.StackTrace == null ? "" : inner.StackTrace.Split('\n')[0].Trim();
-                Print("exception: " + inner.GetType().Name + ": " + inner.Message + " " + at);
+                LogException(e.InnerException);
                 return true;
             }
             if (result is IEnumerator routine) StartCoroutine((MonoBehaviour)c, routine);
             return true;
+        }
+
+        /// <summary>As the engine does: a script's exception is logged and the other scripts carry on.</summary>
+        static void LogException(Exception e)
+        {
+            string at = e.StackTrace == null ? "" : e.StackTrace.Split('\n')[0].Trim();
+            Print("exception: " + e.GetType().Name + ": " + e.Message + " " + at);
+        }
+
+        static bool Resume(IEnumerator routine)
+        {
+            try { return routine.MoveNext(); }
+            catch (Exception e) { LogException(e); return false; }
         }
 
         internal static bool Send(GameObject go, string name, object value)
@@ -343,7 +353,7 @@ namespace UnityEngine
 
         internal static void StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            if (routine.MoveNext()) coroutines.Add(Tuple.Create(owner, routine, frame));
+            if (Resume(routine)) coroutines.Add(Tuple.Create(owner, routine, frame));
         }
 
         static void RunCoroutines()
@@ -352,7 +362,7 @@ namespace UnityEngine
             {
                 if (co.Item1.destroyed || !co.Item1.gameObject.ownActive) { coroutines.Remove(co); continue; }
                 if (co.Item3 == frame) continue;
-                if (!co.Item2.MoveNext()) coroutines.Remove(co);
+                if (!Resume(co.Item2)) coroutines.Remove(co);
             }
         }
 
