@@ -6,7 +6,8 @@ public static partial class Scenes
     /// The placeholder map, the same for every MAP_ID: flat ground at y 0 from the spawn point on, pieces along it
     /// at distances a pedalling bike (top speed 12 units a second) reaches in a few seconds, one challenge of each
     /// difficulty with two flags, a barrier, a rail, the level's bounds and an in-game cut scene of two lines.
-    /// Objectives: 3 tickets, 1 challenge, 2 stars.
+    /// Objectives: 3 tickets, 1 challenge, 2 stars. Only BEACH has bundled challenge references, so only its
+    /// challenges offer Show Me.
     /// </summary>
     static GameObject BuildMap(MAP_ID id)
     {
@@ -46,6 +47,7 @@ public static partial class Scenes
             c.trickToDo = tricks;
             c.paramToDo = parameters;
             c.timeLimit = timeLimit;
+            c.hasShowMe = id == MAP_ID.BEACH;
             c.trigger = Add<ChallengePiece>("Trigger", c.transform);
             c.trigger.challengeInfo = c;
             Trigger(c.trigger.gameObject, 1f, 2f);

@@ -331,8 +331,9 @@ public class GuiManager : MonoBehaviour
             }
     }
 
+    /// <summary>The progress bar, in steps of a tenth.</summary>
     public void SetGhostRunProgressValue(float progress)
-    { SetText(panelManager.transform.Find("Ghost Run Controls/Progress"), string.Format("{0:0%}", Mathf.Clamp01(progress))); }
+    { SetText(panelManager.transform.Find("Ghost Run Controls/Progress"), string.Format("{0:0%}", Mathf.Floor(Mathf.Clamp01(progress) * 10f) / 10f)); }
 
     void ShowSimulation(PlayerInputBase1 input)
     {
