@@ -110,11 +110,12 @@ public static partial class Scenes
         foreach (string t in new[] { "PowerUp Indicator", "Bullet Time Indicator", "Turbo Indicator" }) Text(t, gui.hud, guiCam, true).gameObject.active = false;
         Button("Retry", gui.hud, guiCam, 0f, 2f).gameObject.active = false;
         BuildCutSceneManager(panels, guiCam);
+        // The announcements stand in the world beside the rider, drawn by the player camera.
         Announcer announcer = Add<Announcer>("Announcer", null);
         foreach (string t in new[] { "Popup", "Countdown", "Time Remaining", "Combo", "Trick", "Combo Score", "Last Combo", "Last Trick",
                                      "Last Combo Score", "Challenge Combo", "CheckPoint Instruction", "CheckPoint Collected", "Powerup",
                                      "Simulation Input", "Replay" })
-            Text(t, announcer.transform, guiCam, true);
+            Text(t, announcer.transform, playerCam, true);
 
         gui.playerInputStandard = Scheme<PlayerInputStandard>("Standard", 1000f, bicycle, "Brake", "Flip", "Pedal", "Jump");
         gui.playerInputSimplified = Scheme<PlayerInputSimplified>("Simplified", 2000f, bicycle, "Brake", "Flip", "Jump");
