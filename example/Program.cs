@@ -21,7 +21,7 @@ public static class Program
             if (command.Length == 0) continue;
             if (command == "quit") break;
             try { Run(command); }
-            catch (Exception e) { Engine.Print("error: " + command + ": " + (e is TargetInvocationException ? e.InnerException : e)); }
+            catch (Exception e) { Engine.Print("error: " + command + ": " + (e is TargetInvocationException ? e.InnerException : e).Message); }
         }
         PlayerPrefs.Save();
         return 0;
