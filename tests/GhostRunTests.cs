@@ -190,8 +190,9 @@ public class GhostRunTests
     [Fact]
     public void BothEulerFormsOfAWheelAngleReadAlike()
     {
+        new Harness().Do("load 5");
         MethodInfo read = typeof(GhostRun).GetMethod("GetConsistentWheelRotX", BindingFlags.NonPublic | BindingFlags.Instance);
-        GhostRun g = new GameObject("g").AddComponent<GhostRun>();
+        GhostRun g = Harness.Find<GhostRun>();
         Assert.Equal(100f, (float)read.Invoke(g, new object[] { new Vector3(80f, 180f, 180f) }), 3);
         Assert.Equal(100f, (float)read.Invoke(g, new object[] { new Vector3(100f, 0f, 0f) }), 3);
         Assert.Equal(100f, (float)read.Invoke(g, new object[] { Quaternion.Euler(100f, 0f, 0f).eulerAngles }), 3);

@@ -8,7 +8,7 @@ using UnityEngine;
 
 public struct POINTER_INFO
 {
-    public enum INPUT_EVENT { NO_CHANGE, PRESS, TAP, RELEASE, RELEASE_OFF, MOVE, MOVE_OFF, DRAG }
+    public enum INPUT_EVENT { NO_CHANGE, PRESS, TAP, RELEASE, RELEASE_OFF, MOVE_OFF, DRAG }
     public INPUT_EVENT evt;
     public Vector3 devicePos;
     public Vector3 origPos;
@@ -18,7 +18,7 @@ public delegate void EZInputDelegate(ref POINTER_INFO ptr);
 
 public class UIButton : AutoSpriteBase
 {
-    public enum CONTROL_STATE { NORMAL, OVER, ACTIVE, DISABLED }
+    public enum CONTROL_STATE { NORMAL, ACTIVE, DISABLED }
     public CONTROL_STATE controlState;
     public string look;
     EZInputDelegate inputDelegate;

@@ -14,7 +14,6 @@ namespace UnityEngine
     {
         public Vector3 velocity, angularVelocity;
         public bool useGravity = true;
-        public bool isKinematic;
     }
 
     public class Collider : Component

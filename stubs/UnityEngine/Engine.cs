@@ -374,7 +374,6 @@ namespace UnityEngine
             foreach (Component c in Components(typeof(Rigidbody), false)) bodies.Add((Rigidbody)c);
             foreach (Rigidbody rb in bodies)
             {
-                if (rb.isKinematic) continue;
                 if (rb.useGravity) rb.velocity += Gravity * dt;
                 rb.transform.position += rb.velocity * dt;
             }

@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine's object model (UnityEngine.Object, GameObject, Component, Behaviour,
 // MonoBehaviour): plain in-memory objects that the stand-in runtime (Engine.cs) wires, wakes and updates.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -83,13 +82,6 @@ namespace UnityEngine
         public T GetComponent<T>() where T : Component { return (T)GetComponent(typeof(T)); }
         public T[] GetComponentsInChildren<T>() where T : Component { return transform.GetComponentsInChildren<T>(); }
 
-        public Renderer renderer { get { return GetComponent<Renderer>(); } }
-
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            if (!Engine.Send(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + methodName + " has no receiver on " + name);
-        }
         public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
         {
             bool received = false;
@@ -114,7 +106,6 @@ namespace UnityEngine
         public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
         public Camera camera { get { return GetComponent<Camera>(); } }
         public Collider collider { get { return GetComponent<Collider>(); } }
-        public void SendMessage(string methodName, object value = null) { gameObject.SendMessage(methodName, value); }
     }
 
     public class Behaviour : Component
@@ -126,7 +117,6 @@ namespace UnityEngine
     {
         public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, Time.time + time); }
         public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
-        public void StartCoroutine(IEnumerator routine) { Engine.StartCoroutine(this, routine); }
         public static void print(object message) { Debug.Log(message); }
     }
 }
