@@ -2,7 +2,8 @@
 // drives. It keeps the scene's objects, loads scenes from builders the host registers, wakes objects as a scene
 // file would (Awake after wiring, Start before the first Update), runs one frame at a time (FixedUpdate with the
 // physics step, Update, Invoke, coroutines, LateUpdate, OnGUI, deferred Destroy), delivers messages by name
-// through reflection and writes every visible change as a line on its output, led by the game time.
+// through reflection and writes every visible change (and each copy made of a prefab) as a line on its output, led
+// by the game time.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -176,6 +177,7 @@ namespace UnityEngine
             copy.transform.localRotation = rotation;
             foreach (KeyValuePair<Object, Object> pair in copies)
                 if (pair.Value is Component c && !(c is Transform)) Rewire(c, copies);
+            Print(string.Format(CultureInfo.InvariantCulture, "instantiate {0} at ({1:0.##}, {2:0.##})", source.name, position.x, position.y));
             foreach (Transform t in copy.transform.Subtree()) Wake(t.gameObject);
             return original is GameObject ? copy : copies[original];
         }
