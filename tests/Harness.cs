@@ -15,6 +15,7 @@ public class Harness
     public Harness()
     {
         Boot();
+        AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { Directory.Delete(DataPath, true); } catch (IOException) { } };
     }
 
     /// <summary>Boots again on the same data folder, as a new start of the program would.</summary>
