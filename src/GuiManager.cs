@@ -161,10 +161,13 @@ public class GuiManager : MonoBehaviour
             if (input != null && !input.IsSimulationMode()) input.controlPanel.Dismiss();
     }
 
+    /// <summary>The scheme's reference; where it has been removed (DbgObjectKiller), the game goes on as from its button.</summary>
     public void ShowControlsReference()
     {
         string difficulty = GM.GetGameDifficulty() == GAME_DIFFICULTY.EASY ? "Easy" : "Hard";
-        Show("Controls Reference " + difficulty + " " + Title(GlobalGameOptions.GetPlayerControlsType().ToString()) + " Panel");
+        string panel = "Controls Reference " + difficulty + " " + Title(GlobalGameOptions.GetPlayerControlsType().ToString()) + " Panel";
+        if (panelManager.transform.Find(panel) == null) GM.Resume();
+        else Show(panel);
     }
 
     void Pause()

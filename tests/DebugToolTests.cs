@@ -66,11 +66,12 @@ public class DebugToolTests
     [Fact]
     public void TheObjectKillerRemovesTheListedObjectsOnceAndTheRunGoesOn()
     {
-        Harness h = Game().Do("add DbgObjectKiller", "click Object Killer", "wait 0.1");
+        Harness h = new Harness().Do("set GameMode TIMED", "load 5", "wait 0.1", "add DbgObjectKiller", "click Object Killer", "wait 0.1");
         Transform any = Harness.Find<CameraMan>().transform;
         Assert.Null(any.Find("/GameMasterX/GameMasterStory"));
         Assert.Null(any.Find("/Trick Reference GhostRun"));
         Assert.Null(any.Find("/GUI - Mutex Panels/GUIPanelManager/Challenge Start"));
+        Assert.Null(any.Find("/GUI - Mutex Panels/GUIPanelManager/Controls Reference Easy Buttons Panel"));
         Assert.NotNull(any.Find("/GameMasterX/GameMasterTimed"));
         Assert.False(Harness.Find<DbgObjectKiller>().enabled);
         h.Do("tap Continue", "wait 3.2", "press Jump", "wait 1");
