@@ -19,7 +19,8 @@ public class Announcer : MonoBehaviour
         "Powerup", "Simulation Input", "Replay" };
     private SpriteText[] texts;
     private float[] timers;
-    private bool comboOnRightSide;
+    /// <summary>Which side of the rider the running combo's texts stand on.</summary>
+    public bool comboOnRightSide;
 
     void Awake()
     {
@@ -93,7 +94,6 @@ public class Announcer : MonoBehaviour
         Say("Trick", trick);
         Say("Combo Score", comboScore);
     }
-    public bool IsComboOnRightSide() { return comboOnRightSide; }
 
     void LastCombo(string textName, string message)
     {

@@ -171,12 +171,11 @@ public class Bicycle : MonoBehaviour
     public void DoRandomTrick()
     {
         if (bikeAnim.IsTrickAnim()) return;
-        BIKE_TRICK trick = RandomUnlocked(BIKE_TRICK.NOHANDER, BIKE_TRICK.SUPERMANSEATGRAB, BIKE_TRICK.THREESIXTY, BIKE_TRICK.TABLETOP,
-                                          BIKE_TRICK.DECADE, BIKE_TRICK.TAILWHIP, BIKE_TRICK.BARSPIN, BIKE_TRICK.CANCAN);
+        BIKE_TRICK trick = RandomUnlocked(GlobalGameOptions.airTricks);
         if (trick != BIKE_TRICK.NONE) DoTrick(trick, false);
     }
 
-    static BIKE_TRICK RandomUnlocked(params BIKE_TRICK[] tricks)
+    static BIKE_TRICK RandomUnlocked(BIKE_TRICK[] tricks)
     {
         System.Collections.Generic.List<BIKE_TRICK> unlocked = new System.Collections.Generic.List<BIKE_TRICK>();
         foreach (BIKE_TRICK t in tricks) if (GlobalGameOptions.IsTrickUnlocked(t)) unlocked.Add(t);
@@ -185,11 +184,13 @@ public class Bicycle : MonoBehaviour
 
     public void FinishTrick() { bikeAnim.FinishTrick(); }
 
+    float RailTop { get { return rail.transform.position.y + rail.center.y + rail.size.y / 2f; } }
+
     bool RailInReach()
     {
         if (rail == null || !rail.enabled) return false;
-        Vector3 c = rail.transform.position + rail.center, p = transform.position;
-        return Mathf.Abs(p.x - c.x) * 2f < rail.size.x && Mathf.Abs(p.y - (c.y + rail.size.y / 2f)) < 1.2f;
+        Vector3 p = transform.position;
+        return Mathf.Abs(p.x - rail.transform.position.x - rail.center.x) * 2f < rail.size.x && Mathf.Abs(p.y - RailTop) < 1.2f;
     }
 
     /// <summary>Starts a grind when a rail is in reach.</summary>
@@ -203,13 +204,13 @@ public class Bicycle : MonoBehaviour
         grindTrick = trick;
         grindTime = 0f;
         Vector3 p = transform.position;
-        transform.position = new Vector3(p.x, rail.transform.position.y + rail.center.y + rail.size.y / 2f, p.z);
+        transform.position = new Vector3(p.x, RailTop, p.z);
     }
 
     public void StartRandomGrind()
     {
         if (grinding) return;
-        BIKE_TRICK trick = RandomUnlocked(BIKE_TRICK.FIFTYFIFTYGRIND, BIKE_TRICK.SMITHGRIND, BIKE_TRICK.FEEBLEGRIND, BIKE_TRICK.RAILRIDE);
+        BIKE_TRICK trick = RandomUnlocked(GlobalGameOptions.grindTricks);
         if (trick != BIKE_TRICK.NONE) StartGrind(trick, false);
     }
 

@@ -28,9 +28,10 @@ public static class GlobalGameOptions
     static bool useNinjaSkin;
     static bool showEndingSequence;
 
-    static readonly BIKE_TRICK[] airTricks = { BIKE_TRICK.NOHANDER, BIKE_TRICK.SUPERMANSEATGRAB, BIKE_TRICK.THREESIXTY,
+    /// <summary>The air tricks of the trick button's eight directions and the grinds of the grind button's four.</summary>
+    public static readonly BIKE_TRICK[] airTricks = { BIKE_TRICK.NOHANDER, BIKE_TRICK.SUPERMANSEATGRAB, BIKE_TRICK.THREESIXTY,
         BIKE_TRICK.TABLETOP, BIKE_TRICK.DECADE, BIKE_TRICK.TAILWHIP, BIKE_TRICK.BARSPIN, BIKE_TRICK.CANCAN };
-    static readonly BIKE_TRICK[] grindTricks = { BIKE_TRICK.FIFTYFIFTYGRIND, BIKE_TRICK.SMITHGRIND,
+    public static readonly BIKE_TRICK[] grindTricks = { BIKE_TRICK.FIFTYFIFTYGRIND, BIKE_TRICK.SMITHGRIND,
         BIKE_TRICK.FEEBLEGRIND, BIKE_TRICK.RAILRIDE };
 
     // Item visibility masks, one character a piece of a kind: '1' still there, '0' collected. A piece past the

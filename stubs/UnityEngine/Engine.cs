@@ -347,9 +347,7 @@ namespace UnityEngine
                 if (i.Key.destroyed) { invokes.Remove(i); continue; }
                 if (Time.time < i.Value.Value || !invokes.Contains(i)) continue;
                 invokes.Remove(i);
-                MethodInfo m = Find(i.Key.GetType(), i.Value.Key, 0);
-                if (m != null) Call(i.Key, i.Value.Key, null, false);
-                else Debug.LogError("Invoke: no method " + i.Value.Key);
+                if (!Call(i.Key, i.Value.Key, null, false)) Debug.LogError("Invoke: no method " + i.Value.Key);
             }
         }
 
