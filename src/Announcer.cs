@@ -19,8 +19,6 @@ public class Announcer : MonoBehaviour
         "Powerup", "Simulation Input", "Replay" };
     private SpriteText[] texts;
     private float[] timers;
-    /// <summary>Which side of the rider the running combo's texts stand on.</summary>
-    public bool comboOnRightSide;
 
     void Awake()
     {
@@ -63,7 +61,6 @@ public class Announcer : MonoBehaviour
 
     public void Restart()
     {
-        comboOnRightSide = false;
         ClearAnnouncements();
     }
 
@@ -86,10 +83,9 @@ public class Announcer : MonoBehaviour
     public void AnnounceCheckPointInstruction(string message) { Say("CheckPoint Instruction", message); }
     public void AnnounceCheckPointCollected(string message) { Say("CheckPoint Collected", message, popupTime); }
 
-    /// <summary>The running combo; rightSide tells which side of the rider the texts stand on.</summary>
+    /// <summary>The running combo. rightSide is the side of the rider the caller worked out; the HUD texts here stay in place.</summary>
     public void AnnounceCurrentCombo(bool rightSide, string combo, string trick, string comboScore)
     {
-        comboOnRightSide = rightSide;
         Say("Combo", combo);
         Say("Trick", trick);
         Say("Combo Score", comboScore);

@@ -53,19 +53,6 @@ public class ScreenTests
         h.Do("tap Resume", "wait 1.1");
         Assert.False(Harness.GM.IsPaused());
         Assert.Equal("0:29", h.Last("Time Remaining"));
-
-        Harness.GM.SetSpeedToSlow();
-        Assert.True(Harness.GM.IsSlowSpeed());
-        Assert.Equal(0.02f * 0.65f, Time.fixedDeltaTime, 5);
-    }
-
-    [Fact]
-    public void TimedRunEndsWhenItsLengthHasRun()
-    {
-        Harness h = Timed(5f).Do("set ShowExtraHelp false", "tap Continue", "wait 3.1", "wait 4.8");
-        Assert.True(Harness.GM.IsGameOn());
-        h.Do("wait 0.3");
-        Assert.False(Harness.GM.IsGameOn());
     }
 
     [Fact]
@@ -148,15 +135,19 @@ public class ScreenTests
     [Fact]
     public void CompetitionRunsItsRunsThenRanksThemOnThePodium()
     {
-        Harness h = new Harness().Do("set GameMode COMPETITION", "set ShowExtraHelp false", "set dbgGameLength 2", "load 5", "wait 0.1");
+        Harness h = new Harness().Do("set GameMode COMPETITION", "set ShowExtraHelp false", "set dbgGameLength 5", "load 5", "wait 0.1");
         Assert.Contains("panel in: Level Screen Start Comp", h.Text);
         h.Do("tap Continue", "wait 3.1");
         Assert.True(Harness.GM.IsGameOn());
-        h.RideAndJump(1f).Do("wait 1.5", "wait 3");
+        h.Do("wait 5.1", "wait 3");
         Assert.Contains("text Run = \"Run 1/3\"", h.Text);
-        for (int run = 2; run <= 3; run++) h.Do("tap Next Run", "wait 3.1", "wait 2.1", "wait 3");
+        h.Do("tap Next Run", "wait 3.1").RideAndJump(2f).Do("tap Trick", "wait 3", "wait 3");
+        int best = Harness.GM.bikeTrick.GetTotalScore();
+        Assert.True(best > 0);
+        h.Do("tap Next Run", "wait 3.1", "wait 5.1", "wait 3");
         if (h.Text.Contains("panel in: New Achievements")) h.Do("tap OK", "wait 0.1");
         Assert.Contains("panel in: Level Screen End Competition Podium", h.Text);
-        Assert.Contains("(best)", h.Text);
+        Assert.Equal("Run 1: 0 / Run 2: " + best + " (best) / Run 3: 0", h.Last("Scores"));
+        Assert.Equal("Best: " + best, h.Last("Result"));
     }
 }

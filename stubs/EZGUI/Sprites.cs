@@ -9,11 +9,10 @@ public class SpriteRoot : MonoBehaviour
     public bool pixelPerfect;
     public Camera renderCamera;
     public Color color = Color.white;
-    protected bool initialized;
 
     public virtual void SetColor(Color c) { color = c; }
-    /// <summary>The plug-in lets scripts call Start early; it sets up once.</summary>
-    public virtual void Start() { initialized = true; }
+    /// <summary>The plug-in lets scripts call Start early; this stand-in's sprites need no setting up, so it does nothing.</summary>
+    public virtual void Start() { }
 }
 
 public class SpriteBase : SpriteRoot { }
