@@ -332,6 +332,8 @@ public class GuiManager : MonoBehaviour
                 input.SetSimulationMode(false);
                 input.controlPanel.Dismiss();
             }
+        // A reference may play on the player's own scheme; where the round goes on, its live controls come back.
+        if (GM.CanAcceptPlayerInput()) ShowGameControls();
     }
 
     /// <summary>The progress bar, in steps of a tenth.</summary>

@@ -147,6 +147,8 @@ public class GhostRunTests
         h.Do("tap Show Tailwhip", "wait 0.5");
         Assert.True(reference.IsPlaying());
         Assert.StartsWith("0\t", File.ReadAllLines(copy)[1]);
+        h.Do("tap Resume", "wait 5", "tap Pause");
+        Assert.True(Harness.GM.IsPaused());
     }
 
     [Fact]
