@@ -48,6 +48,8 @@ public class BikeTests
         h.Do("release Trick", "wait 1.2");
         Assert.Contains("anim Player BMX Sprite: NOHANDER_END", h.Text);
         Assert.Contains("anim Player BMX Sprite: LAND", h.Text);
+        h.Do("wait 0.5");
+        Assert.Contains("anim Player BMX Sprite: IDLE", h.Text.Substring(h.Text.LastIndexOf("anim Player BMX Sprite: LAND")));
         Assert.StartsWith("No Hander + Big Air ", h.Last("Last Combo"));
         Assert.Equal(Harness.GM.bikeTrick.GetTotalScore().ToString(), h.Last("Last Combo Score").TrimStart('+'));
         Assert.Equal(3, Harness.GM.GetNumLives());

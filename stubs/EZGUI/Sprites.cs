@@ -59,6 +59,8 @@ public class SuperSpriteAnim
     public string name;
     public int index;
     public int frames = 1;
+    /// <summary>When it has played out, the sprite goes on with its default anim.</summary>
+    public bool playDefaultWhenDone;
     internal float played;
     internal bool running;
 
@@ -69,6 +71,7 @@ public class SuperSpriteAnim
 public class SuperSprite : MonoBehaviour
 {
     public SuperSpriteAnim[] anims = new SuperSpriteAnim[0];
+    public int defaultAnim;
     SuperSpriteAnim current;
 
     public SuperSpriteAnim GetCurAnim() { return current; }
@@ -90,6 +93,8 @@ public class SuperSprite : MonoBehaviour
         if (current == null || !current.running) return;
         float fps = current.CurrentSprite != null ? current.CurrentSprite.framerate : 15f;
         current.played += Time.deltaTime * fps;
-        if (current.played >= current.frames) current.running = false;
+        if (current.played < current.frames) return;
+        current.running = false;
+        if (current.playDefaultWhenDone) DoAnim(defaultAnim);
     }
 }
