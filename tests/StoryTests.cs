@@ -34,8 +34,9 @@ public class StoryTests
         Assert.Equal(0f, Bike.GetSpeed());
         Assert.Contains("You Have [#ff0055ff]20 sec.", h.Last("Text"));
 
-        h.Do("tap Accept", "wait 0.1");
+        h.Do("tap Accept", "wait 1");
         Assert.Equal("Do 1/1: [#ff0055ff]An Air Trick", h.Last("Challenge Combo"));
+        Assert.Equal(0f, Bike.GetSpeed());
         h.RideAndJump(1f).Do("tap Trick", "wait 1.5", "press Jump", "wait 3");
         Assert.Contains("text Popup = \"Challenge Complete\"", h.Text);
         Assert.Equal(1, GlobalGameOptions.GetNumCompletedChallenges(MAP_ID.BEACH));

@@ -2,7 +2,7 @@
 // UIButton, UIPanel, UIPanelManager, UIManager). A panel writes a line when it is brought in or dismissed. The
 // pointer manager is driven by the host through a button's object name: press (PRESS, then NO_CHANGE every
 // frame while held), drag (DRAG with devicePos = origPos + offset, then NO_CHANGE), release (RELEASE) and tap
-// (PRESS then TAP), delivered to the button's input delegate.
+// (PRESS then TAP), delivered to the button's input delegate. A held button that stops being shown gets RELEASE_OFF.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -138,9 +138,10 @@ public class UIManager : MonoBehaviour
     {
         foreach (UIButton b in new List<UIButton>(held.Keys))
         {
-            if (!b || !b.gameObject.active) { held.Remove(b); continue; }
             POINTER_INFO ptr = held[b];
-            Send(b, ref ptr, POINTER_INFO.INPUT_EVENT.NO_CHANGE);
+            if (b && b.gameObject.active) { Send(b, ref ptr, POINTER_INFO.INPUT_EVENT.NO_CHANGE); continue; }
+            held.Remove(b);
+            if (b) Send(b, ref ptr, POINTER_INFO.INPUT_EVENT.RELEASE_OFF);
         }
     }
 }
