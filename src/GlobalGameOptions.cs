@@ -86,7 +86,13 @@ public static class GlobalGameOptions
     public static void SetUseNinjaSkin(bool b) { useNinjaSkin = b; PlayerPrefs.SetInt("UseNinjaSkin", b ? 1 : 0); }
 
     public static bool GetShowEndingSequence() { return showEndingSequence; }
-    public static void SetShowEndingSequence(bool b) { showEndingSequence = b; PlayerPrefs.SetInt("ShowEndingSequence", b ? 1 : 0); }
+    /// <summary>Asking for the ending completes the story, so the end screens stop offering it.</summary>
+    public static void SetShowEndingSequence(bool b)
+    {
+        showEndingSequence = b;
+        PlayerPrefs.SetInt("ShowEndingSequence", b ? 1 : 0);
+        if (b) PlayerPrefs.SetInt("StoryCompleted", 1);
+    }
 
     // ---- story progress ----
 

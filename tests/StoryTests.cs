@@ -50,6 +50,7 @@ public class StoryTests
         h.Do("tap Ending", "wait 0.1");
         Assert.Equal(3, Engine.LoadedLevel);
         Assert.Contains("text Dialogue = \"Ending: the story goes on.\"", h.Text);
+        Assert.True(GlobalGameOptions.IsStoryCompleted());
 
         h.Boot();
         h.Do("set dbgSkipCutScenes true", "load 5", "wait 0.1");
