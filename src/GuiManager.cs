@@ -185,10 +185,14 @@ public class GuiManager : MonoBehaviour
         if (GM.CanAcceptPlayerInput()) ShowGameControls();
     }
 
-    /// <summary>Plays a move's reference on the trick reference ghost and flashes its direction on the controls.</summary>
+    /// <summary>
+    /// Plays a move's reference on the trick reference ghost (its bundled copy unpacked first where the data folder
+    /// has none yet) and flashes its direction on the controls.
+    /// </summary>
     void ShowTrickReference(BIKE_TRICK trick)
     {
         UIPanel shown = panelManager.CurrentPanel;
+        GM.trickReferenceGhost.UnpackTrickReferenceGhostRun(GM.GetGameDifficulty(), trick.ToString());
         GM.trickReferenceGhost.PlayTrickReferenceGhostRun(GM.GetGameDifficulty(), trick.ToString());
         if (BikeTrick.GetTrickFamilyType(BikeTrick.GetTrickFamily(trick)) == BIKE_TRICK_TYPE.GRINDTRICK) CurrentInput().HintGrindButtonPress(trick);
         else CurrentInput().HintTrickButtonPress(trick);

@@ -143,7 +143,7 @@ public class BikeTests
     public void GrindOnTheMapsRailAndJumpOff()
     {
         Harness h = Ride();
-        Bike.Transport(new Vector3(151f, 0f, 0f), Bike.transform.rotation, false);
+        Bike.Transport(new Vector3(16f, 0f, 0f), Bike.transform.rotation, false);
         h.Do("press Grind", "drag Grind 0 -40", "wait 0.9");
         Assert.True(Bike.InGrindMode());
         Assert.Equal("GRIND_MIDDLE", Bike.bikeAnim.curAnim.name);
