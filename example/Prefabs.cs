@@ -5,8 +5,8 @@ public static partial class Scenes
     /// <summary>
     /// The placeholder map, the same for every MAP_ID: flat ground at y 0 from the spawn point on, pieces along it
     /// at distances a pedalling bike (top speed 12 units a second) reaches in a few seconds, one challenge of each
-    /// difficulty with two flags, a barrier, a rail two seconds' ride from the spawn point (the grind references reach it), the level's
-    /// bounds and an in-game cut scene of two lines.
+    /// difficulty with two flags, a barrier, a rail two seconds' ride from the spawn point (the grind references
+    /// reach it), the level's bounds and an in-game cut scene of two lines.
     /// Objectives: 3 tickets, 1 challenge, 2 stars. Only BEACH has bundled challenge references, so only its
     /// challenges offer Show Me.
     /// </summary>

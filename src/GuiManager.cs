@@ -19,10 +19,8 @@ public class GuiManager : MonoBehaviour
     public PlayerInputSimplifiedSliding playerInputSimplifiedSliding;
     public PlayerInputStick playerInputStandardStick;
     public PlayerInputStick playerInputSimplifiedStick;
-    /// <summary>The moves the pause panel can show a reference of, each with a "Show &lt;name&gt;" button.</summary>
-    public BIKE_TRICK[] referenceTricks = { BIKE_TRICK.NOHANDER, BIKE_TRICK.SUPERMANSEATGRAB, BIKE_TRICK.THREESIXTY,
-        BIKE_TRICK.BARSPIN, BIKE_TRICK.TABLETOP, BIKE_TRICK.DECADE, BIKE_TRICK.TAILWHIP, BIKE_TRICK.CANCAN,
-        BIKE_TRICK.RAILRIDE, BIKE_TRICK.SMITHGRIND, BIKE_TRICK.FIFTYFIFTYGRIND, BIKE_TRICK.FEEBLEGRIND };
+    /// <summary>The moves the pause panel can show a reference of (every air trick and grind), each with a "Show &lt;name&gt;" button.</summary>
+    public BIKE_TRICK[] referenceTricks = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Concat(GlobalGameOptions.airTricks, GlobalGameOptions.grindTricks));
 
     private AchievementsListContinue achievementsContinue;
 
