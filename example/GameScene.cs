@@ -13,7 +13,7 @@ public static partial class Scenes
         public PackedSprite packed;
     }
 
-    /// <summary>A bike with a SuperSprite of one blank anim per BIKE_SPRITE_ANIM, at 15 frames a second; a finished LAND goes on to IDLE.</summary>
+    /// <summary>A bike with a SuperSprite of one blank anim per BIKE_SPRITE_ANIM, at 15 frames a second.</summary>
     static BikeParts BuildBike(string name, bool active)
     {
         BikeParts b = new BikeParts { root = Obj(name, null, 0f, 0f, active) };
@@ -23,12 +23,11 @@ public static partial class Scenes
         SuperSprite super = spriteGo.AddComponent<SuperSprite>();
         Array anims = Enum.GetValues(typeof(BIKE_SPRITE_ANIM));
         super.anims = new SuperSpriteAnim[anims.Length];
-        super.defaultAnim = (int)BIKE_SPRITE_ANIM.IDLE;
         foreach (BIKE_SPRITE_ANIM a in anims)
         {
             string n = a.ToString();
             int frames = a == BIKE_SPRITE_ANIM.IDLE ? 15 : n.EndsWith("MIDDLE") ? 6 : a == BIKE_SPRITE_ANIM.COMPRESS || a == BIKE_SPRITE_ANIM.JUMP ? 3 : n.StartsWith("FLIP") ? 4 : 5;
-            super.anims[(int)a] = new SuperSpriteAnim { name = n, index = (int)a, frames = frames, CurrentSprite = b.packed, playDefaultWhenDone = a == BIKE_SPRITE_ANIM.LAND };
+            super.anims[(int)a] = new SuperSpriteAnim { name = n, index = (int)a, frames = frames, CurrentSprite = b.packed };
         }
         b.sprite = spriteGo.AddComponent<BikeSprite>();
         b.sprite.superSprite = super;

@@ -87,14 +87,14 @@ public class BikeSprite : MonoBehaviour {
 			} else if (curAnim.index == (int)BIKE_SPRITE_ANIM.GRIND_MIDDLE) {
 				anim = BIKE_SPRITE_ANIM.GRIND_END;
 			} else if (curAnim.index == (int)BIKE_SPRITE_ANIM.LAND) {
-				// A finished LAND is followed by LAND again unless air, jump, flip or a trick
-				// start is requested.
+				// A finished LAND is followed by IDLE unless air, jump, flip or a trick start is
+				// requested; a ground anim asked for then interrupts IDLE on the next request.
 				if (anim != BIKE_SPRITE_ANIM.AIRIDLE && anim != BIKE_SPRITE_ANIM.JUMP 
 				    && anim != BIKE_SPRITE_ANIM.FLIP180_START 
 				    && anim != BIKE_SPRITE_ANIM.THREESIXTY_START && anim != BIKE_SPRITE_ANIM.BARSPIN_START && anim != BIKE_SPRITE_ANIM.CANCAN_START && anim != BIKE_SPRITE_ANIM.DECADE_START 
 				    && anim != BIKE_SPRITE_ANIM.NOHANDER_START && anim != BIKE_SPRITE_ANIM.SUPERMANSEATGRAB_START && anim != BIKE_SPRITE_ANIM.TABLETOP_START && anim != BIKE_SPRITE_ANIM.TAILWHIP_START
 				    ) {
-					anim = BIKE_SPRITE_ANIM.LAND;
+					anim = BIKE_SPRITE_ANIM.IDLE;
 				}
 			}
 		}

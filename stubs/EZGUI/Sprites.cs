@@ -59,8 +59,6 @@ public class SuperSpriteAnim
     public string name;
     public int index;
     public int frames = 1;
-    /// <summary>When it has played out, the sprite goes on with its default anim.</summary>
-    public bool playDefaultWhenDone;
     internal float played;
     internal bool running;
 
@@ -71,7 +69,6 @@ public class SuperSpriteAnim
 public class SuperSprite : MonoBehaviour
 {
     public SuperSpriteAnim[] anims = new SuperSpriteAnim[0];
-    public int defaultAnim;
     SuperSpriteAnim current;
 
     public SuperSpriteAnim GetCurAnim() { return current; }
@@ -95,6 +92,5 @@ public class SuperSprite : MonoBehaviour
         current.played += Time.deltaTime * fps;
         if (current.played < current.frames) return;
         current.running = false;
-        if (current.playDefaultWhenDone) DoAnim(defaultAnim);
     }
 }
