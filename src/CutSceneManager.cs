@@ -521,11 +521,13 @@ public class CutSceneManager : MonoBehaviour
 
     #region Skipping
     /// <summary>
-    /// The group is destroyed before the callback runs, so the callback never sees it.
+    /// The group is destroyed and the controls hidden before the callback runs, so the callback
+    /// never sees them.
     /// </summary>
     private void SkipCutScene()
     {
         UnloadCutSceneGroup();
+        HideCutSceneRunControls();
 
         if(callbackOnFinish != null)
             callbackOnFinish();

@@ -66,11 +66,14 @@ public class CutSceneTests
         Harness h = Preload("set GameMode STORY");
         CutSceneManager manager = Harness.Find<CutSceneManager>();
         string pageAtFinish = null;
-        manager.SetCallbackOnFinishDelegate(() => pageAtFinish = h.Last("Page Count"));
-        h.Do("tap Skip", "tap Step Forward", "wait 0.1");
+        int finishes = 0;
+        manager.SetCallbackOnFinishDelegate(() => { pageAtFinish = h.Last("Page Count"); finishes++; });
+        h.Do("tap Skip", "tap Step Forward", "tap Skip", "wait 0.1");
         Assert.Equal("1/4", pageAtFinish);
         Assert.Equal("1/4", h.Last("Page Count"));
         Assert.Null(Harness.Find<CutSceneGroup>());
+        Assert.Contains("panel out: Cut Scene Controls", h.Text);
+        Assert.Equal(1, finishes);
     }
 
     [Fact]
