@@ -135,6 +135,7 @@ public class PlayerInputBase1 : MonoBehaviour
 
     public virtual void SetSimulationMode(bool v)
     {
+        bool changed = v != inSimulationMode;
         inSimulationMode = v;
         simulationIsFlipped = false;
         if (IsSimulationMode())
@@ -168,7 +169,7 @@ public class PlayerInputBase1 : MonoBehaviour
         grindButton.SetControlState(UIButton.CONTROL_STATE.NORMAL);
         trickButton.SetControlState(UIButton.CONTROL_STATE.NORMAL);
 
-        if (v != IsSimulationMode())
+        if (changed)
         {
             simulationWasGrinding = false;
             simulationWasTricking = false;

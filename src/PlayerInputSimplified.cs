@@ -37,15 +37,15 @@ public class PlayerInputSimplified : PlayerInputBase2 {
 	//	Call base's SetSimulationMode then adapted by this class.
 	//	Restore colors and control states if we're releasing simulation mode.
 	public override void SetSimulationMode(bool v) {
+		bool changed = v != IsSimulationMode();
 		base.SetSimulationMode(v);
 		if (!IsSimulationMode()) {
 			jumpButton.SetColor(Color.white);
 		}
 		
 		jumpButton.SetControlState(UIButton.CONTROL_STATE.NORMAL); 
-		// simulationWasCompressing is cleared only when the mode read back after the base call
-		// differs from v.
-		if (v != IsSimulationMode())		//	Reset this boolean if we've changed state,
+		// simulationWasCompressing is cleared only when this call changes the mode.
+		if (changed)		//	Reset this boolean if we've changed state,
 			simulationWasCompressing = false;						//	so we don't cause a weird anticipation delay.
 	}
 

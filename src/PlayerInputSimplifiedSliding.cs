@@ -72,12 +72,13 @@ public class PlayerInputSimplifiedSliding : PlayerInputBase1 {
 	//	Call base's SetSimulationMode then adapted by this class.
 	//	Restore colors and control states if we're releasing simulation mode.
 	public override void SetSimulationMode(bool v) {
+		bool changed = v != IsSimulationMode();
 		base.SetSimulationMode(v);
 		if (!IsSimulationMode()) {
 			pbfButton.SetColor(Color.white);
 			ShowPBFPressedSprite();
 		}
-		if (v != IsSimulationMode())		//	Reset this boolean if we've changed state,
+		if (changed)		//	Reset this boolean if we've changed state,
 			simulationWasCompressing = false;						//	so we don't cause a weird anticipation delay.
 	}
 

@@ -43,6 +43,7 @@ public class PlayerInputStandard : PlayerInputBase2 {
 	//	Call base's SetSimulationMode then adapted by this class.
 	//	Restore colors and control states if we're releasing simulation mode.
 	public override void SetSimulationMode(bool v) {
+		bool changed = v != IsSimulationMode();
 		base.SetSimulationMode(v);
 		if (!IsSimulationMode()) {
 			pedalButton.SetColor(Color.white);
@@ -51,7 +52,7 @@ public class PlayerInputStandard : PlayerInputBase2 {
 		
 		pedalButton.SetControlState(UIButton.CONTROL_STATE.NORMAL);
 		jumpButton.SetControlState(UIButton.CONTROL_STATE.NORMAL);
-		if (v != IsSimulationMode())		//	Reset this boolean if we've changed state,
+		if (changed)		//	Reset this boolean if we've changed state,
 			simulationWasCompressing = false;						//	so we don't cause a weird anticipation delay.
     }
 

@@ -71,6 +71,7 @@ public class PlayerInputStandardSliding : PlayerInputBase1 {
 	//	Call base's SetSimulationMode then adapted by this class.
 	//	Restore colors and control states if we're releasing simulation mode.
 	public override void SetSimulationMode(bool v) {
+		bool changed = v != IsSimulationMode();
 		base.SetSimulationMode(v);
 		if (!IsSimulationMode()) {
 			pbfButton.SetColor(Color.white);
@@ -80,7 +81,7 @@ public class PlayerInputStandardSliding : PlayerInputBase1 {
 		// Only the jump button's control state is reset here. The pad's look comes from
 		// ShowPBFPressedSprite, which this method calls only when leaving simulation.
 		jumpButton.SetControlState(UIButton.CONTROL_STATE.NORMAL);
-		if (v != IsSimulationMode())		//	Reset this boolean if we've changed state,
+		if (changed)		//	Reset this boolean if we've changed state,
 			simulationWasCompressing = false;						//	so we don't cause a weird anticipation delay.
     }
 
