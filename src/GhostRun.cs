@@ -1198,7 +1198,7 @@ public class GhostRun : MonoBehaviour
                 }
             }
         }
-        else if(playDoFX == true)
+        else if(playDoFX == false)
         {
             // A ghost beside a live player shows only dust when it loses a life.
             if(currentEntry.numLives < latestNumLives)
