@@ -254,7 +254,7 @@ public class BikeAnim : MonoBehaviour {
 			} else if (bicycle.IsAirBorne ()) {
 				// Coming from these anims, including the lean poses, the bike goes through
 				// COMPRESS before AIRIDLE.
-				if (curAnim == null || curAnim.index == 0 || curAnim.index == 1 || curAnim.index == 4 || curAnim.index == (int)BIKE_SPRITE_ANIM.LEANFORWARD || curAnim.index == (int)BIKE_SPRITE_ANIM.LEANBACK || curAnim.index == (int)BIKE_SPRITE_ANIM.LEANFORWARD_REVERSE || curAnim.index == (int)BIKE_SPRITE_ANIM.LEANBACK_REVERSE) {
+				if (curAnim == null || curAnim.index == (int)BIKE_SPRITE_ANIM.IDLE || curAnim.index == (int)BIKE_SPRITE_ANIM.PEDAL || curAnim.index == (int)BIKE_SPRITE_ANIM.LAND || curAnim.index == (int)BIKE_SPRITE_ANIM.LEANFORWARD || curAnim.index == (int)BIKE_SPRITE_ANIM.LEANBACK || curAnim.index == (int)BIKE_SPRITE_ANIM.LEANFORWARD_REVERSE || curAnim.index == (int)BIKE_SPRITE_ANIM.LEANBACK_REVERSE) {
 					DoAnim (BIKE_SPRITE_ANIM.COMPRESS);
 				} else {
 					DoAnim (BIKE_SPRITE_ANIM.AIRIDLE);

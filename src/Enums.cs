@@ -1,7 +1,6 @@
 /// <summary>
 /// The game's enumerations. Where the scripts store or compare the numbers, those numbers are kept:
-/// PLAYER_CONTROLS_MODE and PLAYER_CONTROLS_SLIDE_DIRECTION are written to ghost runs as ints, and BIKE_SPRITE_ANIM
-/// 0, 1 and 4 are the grounded poses BikeAnim and GhostRun test by number.
+/// PLAYER_CONTROLS_MODE, PLAYER_CONTROLS_SLIDE_DIRECTION and BIKE_SPRITE_ANIM are written to ghost runs as ints.
 /// </summary>
 public enum GAME_MODE { NONE, STORY, COMPETITION, TIMED, FREERIDE, PLAYBACK, GHOST_RECORDER }
 

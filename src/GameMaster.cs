@@ -964,7 +964,7 @@ public class GameMaster : MonoBehaviour
 	{	return Time.timeScale == Constants.NORMAL_TIME_SCALE; }
 
 	public bool IsSlowSpeed()
-	{	return Time.timeScale == 0.65f; }
+	{	return Time.timeScale == Constants.SLOW_TIME_SCALE; }
 
 	public void SetPaused(bool status)
 	{

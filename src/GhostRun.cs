@@ -1008,7 +1008,7 @@ public class GhostRun : MonoBehaviour
                     if (currentEntry.doRailGrindF == 0 && currentEntry.doRailGrindR == 0) {
                         specialFX.StopGrindFX();
                     }
-                    specialFX.DoBikeSprocketFX(1 == currentEntry.anim, currentEntry.rpm);
+                    specialFX.DoBikeSprocketFX((int)BIKE_SPRITE_ANIM.PEDAL == currentEntry.anim, currentEntry.rpm);
                     // A drop in lives since the previous played entry marks a non-fatal crash.
                     // latestNumLives is updated at the end of this method.
                     if (currentEntry.numLives < latestNumLives) {
@@ -1022,12 +1022,13 @@ public class GhostRun : MonoBehaviour
                 GlobalGameOptions.SetGhostRunItemVisibilityMaskFromString(COLLECTABLE_PIECE.TICKET, currentEntry.ticketTransientMask, newPlayEntry);
                 GlobalGameOptions.SetGhostRunItemVisibilityMaskFromString(COLLECTABLE_PIECE.STAR, currentEntry.starTransientMask, newPlayEntry);
             }
-            // Modes 0, 2, 4 and 5 use the standard columns, and modes 1 and 3 use the simplified
-            // ones, the same split as the reader and writer. The recorded presses are shown on the
+            // The standard, sliding, stick and simplified-stick modes use the standard columns, and
+            // the simplified and simplified-sliding modes the simplified ones, the same split as the
+            // reader and writer. The recorded presses are shown on the
             // input type the current options select, not the one used while recording.
             if(playDoPlayerControls == true)
             {
-                if(currentEntry.playerControlsMode == 0 || currentEntry.playerControlsMode == 2 || currentEntry.playerControlsMode == 4 || currentEntry.playerControlsMode == 5)
+                if(currentEntry.playerControlsMode == (int)PLAYER_CONTROLS_MODE.STANDARD || currentEntry.playerControlsMode == (int)PLAYER_CONTROLS_MODE.STANDARD_SLIDING || currentEntry.playerControlsMode == (int)PLAYER_CONTROLS_MODE.STANDARD_STICK || currentEntry.playerControlsMode == (int)PLAYER_CONTROLS_MODE.SIMPLIFIED_STICK)
                 {
                     if (GlobalGameOptions.GetPlayerControlsType() == PLAYER_CONTROLS_TYPE.SLIDING)
                     {
@@ -1045,9 +1046,9 @@ public class GhostRun : MonoBehaviour
                     }
                     else if (GlobalGameOptions.GetPlayerControlsType() == PLAYER_CONTROLS_TYPE.STICK)
                     {
-                        // Mode 5 is stored in the standard columns but replayed through the
-                        // simplified stick input.
-                        if(currentEntry.playerControlsMode == 5)
+                        // SIMPLIFIED_STICK is stored in the standard columns but replayed
+                        // through the simplified stick input.
+                        if(currentEntry.playerControlsMode == (int)PLAYER_CONTROLS_MODE.SIMPLIFIED_STICK)
                         {
                             guiManager.ShowSimulationSimplifiedStickControls();
                             playerInputSimplifiedStick.simulationIsFlipped = (currentEntry.subY == 0.0f) ? false : true;
@@ -1088,7 +1089,7 @@ public class GhostRun : MonoBehaviour
                         playerInputStandard.flipIsPressed = (currentEntry.standardFlipIsPressed == 1) ? true : false;
                     }
                 }
-                else if(currentEntry.playerControlsMode == 1 || currentEntry.playerControlsMode == 3) // 1 = PLAYER_CONTROLS_MODE.SIMPLIFIED or 3 = PLAYER_CONTROLS_MODE.SIMPLIFIED_SLIDING
+                else if(currentEntry.playerControlsMode == (int)PLAYER_CONTROLS_MODE.SIMPLIFIED || currentEntry.playerControlsMode == (int)PLAYER_CONTROLS_MODE.SIMPLIFIED_SLIDING)
                 {
                     if (GlobalGameOptions.GetPlayerControlsType() == PLAYER_CONTROLS_TYPE.SLIDING)
                     {
@@ -1733,7 +1734,7 @@ public class GhostRun : MonoBehaviour
                 if(playDoPlayerControls == true)
                 {
                     playingGhostRunBatch[playingBatchCount].playerControlsMode = int.Parse(entryParts[offset++]);
-                    if(playingGhostRunBatch[playingBatchCount].playerControlsMode == 0 || playingGhostRunBatch[playingBatchCount].playerControlsMode == 2 || playingGhostRunBatch[playingBatchCount].playerControlsMode == 4 || playingGhostRunBatch[playingBatchCount].playerControlsMode == 5)
+                    if(playingGhostRunBatch[playingBatchCount].playerControlsMode == (int)PLAYER_CONTROLS_MODE.STANDARD || playingGhostRunBatch[playingBatchCount].playerControlsMode == (int)PLAYER_CONTROLS_MODE.STANDARD_SLIDING || playingGhostRunBatch[playingBatchCount].playerControlsMode == (int)PLAYER_CONTROLS_MODE.STANDARD_STICK || playingGhostRunBatch[playingBatchCount].playerControlsMode == (int)PLAYER_CONTROLS_MODE.SIMPLIFIED_STICK)
                     {
                         playingGhostRunBatch[playingBatchCount].standardPedalIsPressed = int.Parse(entryParts[offset++]);
                         playingGhostRunBatch[playingBatchCount].standardBrakeIsPressed = int.Parse(entryParts[offset++]);
@@ -1744,7 +1745,7 @@ public class GhostRun : MonoBehaviour
                         playingGhostRunBatch[playingBatchCount].standardTrickIsPressedDir = int.Parse(entryParts[offset++]);
                         playingGhostRunBatch[playingBatchCount].standardFlipIsPressed = int.Parse(entryParts[offset++]);
                     }
-                    else if(playingGhostRunBatch[playingBatchCount].playerControlsMode == 1 || playingGhostRunBatch[playingBatchCount].playerControlsMode == 3)
+                    else if(playingGhostRunBatch[playingBatchCount].playerControlsMode == (int)PLAYER_CONTROLS_MODE.SIMPLIFIED || playingGhostRunBatch[playingBatchCount].playerControlsMode == (int)PLAYER_CONTROLS_MODE.SIMPLIFIED_SLIDING)
                     {
                         playingGhostRunBatch[playingBatchCount].simplifiedBrakeIsPressed = int.Parse(entryParts[offset++]);
                         playingGhostRunBatch[playingBatchCount].simplifiedJumpIsPressed = int.Parse(entryParts[offset++]);
@@ -1799,11 +1800,11 @@ public class GhostRun : MonoBehaviour
                     }
                     if(this.savePlayerControls == true)
                     {
-                        if(savingGhostRunBatch[i].playerControlsMode == 0 || savingGhostRunBatch[i].playerControlsMode == 2 || savingGhostRunBatch[i].playerControlsMode == 4 || savingGhostRunBatch[i].playerControlsMode == 5)
+                        if(savingGhostRunBatch[i].playerControlsMode == (int)PLAYER_CONTROLS_MODE.STANDARD || savingGhostRunBatch[i].playerControlsMode == (int)PLAYER_CONTROLS_MODE.STANDARD_SLIDING || savingGhostRunBatch[i].playerControlsMode == (int)PLAYER_CONTROLS_MODE.STANDARD_STICK || savingGhostRunBatch[i].playerControlsMode == (int)PLAYER_CONTROLS_MODE.SIMPLIFIED_STICK)
                         {
                             entryLine += string.Format(strGREntryStandardControls, savingGhostRunBatch[i].playerControlsMode, savingGhostRunBatch[i].standardPedalIsPressed, savingGhostRunBatch[i].standardBrakeIsPressed, savingGhostRunBatch[i].standardJumpIsPressed, savingGhostRunBatch[i].standardGrindIsPressed, savingGhostRunBatch[i].standardGrindIsPressedDir, savingGhostRunBatch[i].standardTrickIsPressed, savingGhostRunBatch[i].standardTrickIsPressedDir, savingGhostRunBatch[i].standardFlipIsPressed, savingGhostRunBatch[i].autoBalanceOn, savingGhostRunBatch[i].tiltValue);
                         }
-                        else if(savingGhostRunBatch[i].playerControlsMode == 1 || savingGhostRunBatch[i].playerControlsMode == 3)
+                        else if(savingGhostRunBatch[i].playerControlsMode == (int)PLAYER_CONTROLS_MODE.SIMPLIFIED || savingGhostRunBatch[i].playerControlsMode == (int)PLAYER_CONTROLS_MODE.SIMPLIFIED_SLIDING)
                         {
                             entryLine += string.Format(strGREntryEasyControls, savingGhostRunBatch[i].playerControlsMode, savingGhostRunBatch[i].simplifiedBrakeIsPressed, savingGhostRunBatch[i].simplifiedJumpIsPressed, savingGhostRunBatch[i].simplifiedGrindIsPressed, savingGhostRunBatch[i].simplifiedGrindIsPressedDir, savingGhostRunBatch[i].simplifiedTrickIsPressed, savingGhostRunBatch[i].simplifiedTrickIsPressedDir, savingGhostRunBatch[i].simplifiedFlipIsPressed, savingGhostRunBatch[i].autoBalanceOn, savingGhostRunBatch[i].tiltValue);
                         }
