@@ -409,11 +409,11 @@ public class GameMasterStory : GameMasterChallenge
             // Objectives Complete".
             if (numMainObjectivesRemaining > 1)
             {
-                objectivesCountString = string.Format("{0} Main Objectives Remaining",(int)numMainObjectivesRemaining);
+                objectivesCountString = string.Format("{0} Main Objectives Remaining",numMainObjectivesRemaining);
             }
             if (numMainObjectivesRemaining == 1)
             {
-                objectivesCountString = string.Format("{0} Main Objective Remaining",(int)numMainObjectivesRemaining);
+                objectivesCountString = string.Format("{0} Main Objective Remaining",numMainObjectivesRemaining);
             }
             else if (numMainObjectivesRemaining == 0 && numOptionalObjectivesRemaining == 0)
             {

@@ -1760,7 +1760,7 @@ public class GhostRun : MonoBehaviour
                 }
                 if(playbackArrayCount < maxEntriesTotal)
                 {
-                    int eid = (int)playingGhostRunBatch[playingBatchCount].entryId;
+                    int eid = playingGhostRunBatch[playingBatchCount].entryId;
                     // Entries join the seek table only in order and only once. Rereading after a
                     // seek finds them already there.
                     if(eid == playbackArrayCount)

@@ -91,7 +91,7 @@ public class PlayerInputBase1 : MonoBehaviour
         // drag threshold follows the camera and screen size. Example: if one world unit spans 48
         // pixels, a drag must pass 48 pixels on either axis. Both buttons share this value, and it
         // is set before the delegates below are registered.
-        slideMin = base.camera.WorldToScreenPoint(trickButton.transform.position + new Vector3(slideMinWP, 0.0f, 0.0f)).x - base.camera.WorldToScreenPoint(trickButton.transform.position).x;
+        slideMin = camera.WorldToScreenPoint(trickButton.transform.position + new Vector3(slideMinWP, 0.0f, 0.0f)).x - camera.WorldToScreenPoint(trickButton.transform.position).x;
 
         grindButton.SetInputDelegate(this.GrindButtonDelegate);
         trickButton.SetInputDelegate(this.TrickButtonDelegate);
