@@ -15,8 +15,8 @@ public class DbgFindPixelPerfectObjects : MonoBehaviour
     {
         Debug.LogWarning("DbgFindPixelPerfectObjects is on!!!!!!!");
 
-        int pixperf = 0;
-        int notpixperv = 0;
+        int pixelPerfectCount = 0;
+        int notPixelPerfectCount = 0;
 
         if(searchSprites)
         {
@@ -26,26 +26,26 @@ public class DbgFindPixelPerfectObjects : MonoBehaviour
             {
                 if(comp.pixelPerfect)
                 {
-                    ++pixperf;
+                    ++pixelPerfectCount;
                     if(printNames)
                         PrintFullName("ON: ", comp.gameObject);
                 }
                 else
                 {
-                    ++notpixperv;
+                    ++notPixelPerfectCount;
                     if(printNames)
                         PrintFullName("Without: ", comp.gameObject);
                 }
             }
 
-            Debug.LogError(string.Format("Found {0} SpriteRoots with PixelPerfect, and {1} without.", pixperf, notpixperv));
+            Debug.LogError(string.Format("Found {0} SpriteRoots with PixelPerfect, and {1} without.", pixelPerfectCount, notPixelPerfectCount));
 
             if(searchIncludePrefabs)
             {
                 // Counters are reset because the asset search counts scene objects again along
                 // with prefabs.
-                pixperf = 0;
-                notpixperv = 0;
+                pixelPerfectCount = 0;
+                notPixelPerfectCount = 0;
 
                 // Includes prefabs and other assets, so this total covers the scene count above.
                 arr = FindObjectsOfTypeIncludingAssets(typeof(SpriteRoot)) as SpriteRoot[];
@@ -53,69 +53,69 @@ public class DbgFindPixelPerfectObjects : MonoBehaviour
                 {
                     if(comp.pixelPerfect)
                     {
-                        ++pixperf;
+                        ++pixelPerfectCount;
                         if(printNames)
                             PrintFullName("ON: ", comp.gameObject);
                     }
                     else
                     {
-                        ++notpixperv;
+                        ++notPixelPerfectCount;
                         if(printNames)
                             PrintFullName("Without: ", comp.gameObject);
                     }
                 }
 
-                Debug.LogError(string.Format("Found {0} SpriteRoots incl Prefabs with PixelPerfect, and {1} without.", pixperf, notpixperv));
+                Debug.LogError(string.Format("Found {0} SpriteRoots incl Prefabs with PixelPerfect, and {1} without.", pixelPerfectCount, notPixelPerfectCount));
             }
         }
         if(searchSpriteTexts)
         {
             // Reset here because the sprite search may have left counts behind.
-            pixperf = 0;
-            notpixperv = 0;
+            pixelPerfectCount = 0;
+            notPixelPerfectCount = 0;
 
             SpriteText[] arr = FindObjectsOfType(typeof(SpriteText)) as SpriteText[];
             foreach(SpriteText comp in arr)
             {
                 if(comp.pixelPerfect)
                 {
-                    ++pixperf;
+                    ++pixelPerfectCount;
                     if(printNames)
                         PrintFullName("ON: ", comp.gameObject);
                 }
                 else
                 {
-                    ++notpixperv;
+                    ++notPixelPerfectCount;
                     if(printNames)
                         PrintFullName("Without: ", comp.gameObject);
                 }
             }
 
-            Debug.LogError(string.Format("Found {0} SpriteText with PixelPerfect, and {1} without.", pixperf, notpixperv));
+            Debug.LogError(string.Format("Found {0} SpriteText with PixelPerfect, and {1} without.", pixelPerfectCount, notPixelPerfectCount));
 
             if(searchIncludePrefabs)
             {
-                pixperf = 0;
-                notpixperv = 0;
+                pixelPerfectCount = 0;
+                notPixelPerfectCount = 0;
 
                 arr = FindObjectsOfTypeIncludingAssets(typeof(SpriteText)) as SpriteText[];
                 foreach(SpriteText comp in arr)
                 {
                     if(comp.pixelPerfect)
                     {
-                        ++pixperf;
+                        ++pixelPerfectCount;
                         if(printNames)
                             PrintFullName("ON: ", comp.gameObject);
                     }
                     else
                     {
-                        ++notpixperv;
+                        ++notPixelPerfectCount;
                         if(printNames)
                             PrintFullName("Without: ", comp.gameObject);
                     }
                 }
 
-                Debug.LogError(string.Format("Found {0} SpriteText incl Prefabs with PixelPerfect, and {1} without.", pixperf, notpixperv));
+                Debug.LogError(string.Format("Found {0} SpriteText incl Prefabs with PixelPerfect, and {1} without.", pixelPerfectCount, notPixelPerfectCount));
             }
         }
     }

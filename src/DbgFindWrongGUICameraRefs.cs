@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Debug aid: counts sprites whose renderCamera is not correctCamera. pixperf counts incorrect ones
-/// and notpixperv the rest.
+/// Debug aid: counts the sprites whose renderCamera is not correctCamera, and those whose it is.
 /// </summary>
 public class DbgFindWrongGUICameraRefs : MonoBehaviour
 {
@@ -15,8 +14,8 @@ public class DbgFindWrongGUICameraRefs : MonoBehaviour
     {
         Debug.LogWarning("DbgFindWrongGUICameraRefs is on!!!!!!!");
 
-        int pixperf = 0;
-        int notpixperv = 0;
+        int incorrectCameraCount = 0;
+        int correctCameraCount = 0;
 
         if(searchSprites)
         {
@@ -26,44 +25,44 @@ public class DbgFindWrongGUICameraRefs : MonoBehaviour
                 // With correctCamera unset, every sprite that has a camera counts as incorrect.
                 if(comp.renderCamera != correctCamera)
                 {
-                    ++pixperf;
+                    ++incorrectCameraCount;
                     if(printNames)
                         PrintFullName("Incorrect: ", comp.gameObject);
                 }
                 else
                 {
-                    ++notpixperv;
+                    ++correctCameraCount;
                     if(printNames)
                         PrintFullName("Ok: ", comp.gameObject);
                 }
             }
 
-            Debug.LogError(string.Format("Found {0} SpriteRoots with incorrect camera, and {1} ok.", pixperf, notpixperv));
+            Debug.LogError(string.Format("Found {0} SpriteRoots with incorrect camera, and {1} ok.", incorrectCameraCount, correctCameraCount));
         }
 
         if(searchSpriteTexts)
         {
-            pixperf = 0;
-            notpixperv = 0;
+            incorrectCameraCount = 0;
+            correctCameraCount = 0;
 
             SpriteText[] arr = FindObjectsOfType(typeof(SpriteText)) as SpriteText[];
             foreach(SpriteText comp in arr)
             {
                 if(comp.renderCamera != correctCamera)
                 {
-                    ++pixperf;
+                    ++incorrectCameraCount;
                     if(printNames)
                         PrintFullName("Incorrect: ", comp.gameObject);
                 }
                 else
                 {
-                    ++notpixperv;
+                    ++correctCameraCount;
                     if(printNames)
                         PrintFullName("Ok: ", comp.gameObject);
                 }
             }
 
-            Debug.LogError(string.Format("Found {0} SpriteText with incorrect camera, and {1} ok.", pixperf, notpixperv));
+            Debug.LogError(string.Format("Found {0} SpriteText with incorrect camera, and {1} ok.", incorrectCameraCount, correctCameraCount));
         }
     }
 

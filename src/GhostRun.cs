@@ -217,7 +217,7 @@ public class GhostRun : MonoBehaviour
     private float saveLastGoodVelocityY;
     private float saveLastGoodVelocityZ;
 
-    private Vector3 v3;
+    private Vector3 contactPoint;
 
     /// <summary>
     /// Scratch recording target. StartGhostRun copies it over the level file only when the run is
@@ -619,14 +619,14 @@ public class GhostRun : MonoBehaviour
                 savingGhostRunBatch[savingBatchIndex].vy = saveLastGoodVelocityY;
                 savingGhostRunBatch[savingBatchIndex].vz = saveLastGoodVelocityZ;
                 savingGhostRunBatch[savingBatchIndex].rpm = playerBMX.GetRPM();
-                this.v3 = playerBMX.GetContactPointF();
-                savingGhostRunBatch[savingBatchIndex].contactFx = v3.x;
-                savingGhostRunBatch[savingBatchIndex].contactFy = v3.y;
-                savingGhostRunBatch[savingBatchIndex].contactFz = v3.z;
-                this.v3 = playerBMX.GetContactPointR();
-                savingGhostRunBatch[savingBatchIndex].contactRx = v3.x;
-                savingGhostRunBatch[savingBatchIndex].contactRy = v3.y;
-                savingGhostRunBatch[savingBatchIndex].contactRz = v3.z;
+                this.contactPoint = playerBMX.GetContactPointF();
+                savingGhostRunBatch[savingBatchIndex].contactFx = contactPoint.x;
+                savingGhostRunBatch[savingBatchIndex].contactFy = contactPoint.y;
+                savingGhostRunBatch[savingBatchIndex].contactFz = contactPoint.z;
+                this.contactPoint = playerBMX.GetContactPointR();
+                savingGhostRunBatch[savingBatchIndex].contactRx = contactPoint.x;
+                savingGhostRunBatch[savingBatchIndex].contactRy = contactPoint.y;
+                savingGhostRunBatch[savingBatchIndex].contactRz = contactPoint.z;
                 savingGhostRunBatch[savingBatchIndex].subY = playerSubGO.localEulerAngles.y;
                 // A missing animation is stored as 0.
                 SuperSpriteAnim ssa = playerSprite.GetCurAnim();

@@ -1,9 +1,6 @@
 public class GuiCameraEnabler : UnityEngine.MonoBehaviour {
-    private int i;
+    private int lateUpdateCount;
     private int cullingMask;
-
-    public GuiCameraEnabler() {
-    }
 
     private void Awake() {
         this.cullingMask = this.camera.cullingMask;
@@ -12,9 +9,9 @@ public class GuiCameraEnabler : UnityEngine.MonoBehaviour {
     }
 
     private void LateUpdate() {
-        this.i++;
-        // Restores on the second LateUpdate, when i reaches 2.
-        if (this.i < 2) {
+        this.lateUpdateCount++;
+        // Restores on the second LateUpdate, when lateUpdateCount reaches 2.
+        if (this.lateUpdateCount < 2) {
             return;
         }
         this.camera.cullingMask = this.cullingMask;

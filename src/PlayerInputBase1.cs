@@ -32,7 +32,7 @@ public class PlayerInputBase1 : MonoBehaviour
     /// Half alpha; also marks locked directions outside simulation mode.
     /// </summary>
     protected Color whiteSimulationColor = new Color(1.0f, 1.0f, 1.0f, 0.5f);
-    protected Vector3 v3z = new Vector3(0.0f, 0.0f, 0.0f);
+    protected Vector3 pressedSpriteAngles = new Vector3(0.0f, 0.0f, 0.0f);
     protected bool inSimulationMode;
     /// <summary>
     /// Drag threshold in world units; Start turns it into pixels.
@@ -586,31 +586,31 @@ public class PlayerInputBase1 : MonoBehaviour
         
 
         // Arrow angle about z: UP is 0 and the angle grows from up toward left, so LEFT 90, DOWN
-        // 180, RIGHT 270. v3z is shared by both Show methods; only z is written, so x and y stay
-        // 0.
+        // 180, RIGHT 270. pressedSpriteAngles is shared by both Show methods; only z is written,
+        // so x and y stay 0.
         if (dir == PLAYER_CONTROLS_SLIDE_DIRECTION.UP)
         {
             grindPressedSpriteGO.active = true;
-            v3z.z = 0.0f;
-            grindPressedSpriteTransform.localEulerAngles = v3z;
+            pressedSpriteAngles.z = 0.0f;
+            grindPressedSpriteTransform.localEulerAngles = pressedSpriteAngles;
         }
         else if (dir == PLAYER_CONTROLS_SLIDE_DIRECTION.RIGHT)
         {
             grindPressedSpriteGO.active = true;
-            v3z.z = 270.0f;
-            grindPressedSpriteTransform.localEulerAngles = v3z;
+            pressedSpriteAngles.z = 270.0f;
+            grindPressedSpriteTransform.localEulerAngles = pressedSpriteAngles;
         }
         else if (dir == PLAYER_CONTROLS_SLIDE_DIRECTION.DOWN)
         {
             grindPressedSpriteGO.active = true;
-            v3z.z = 180.0f;
-            grindPressedSpriteTransform.localEulerAngles = v3z;
+            pressedSpriteAngles.z = 180.0f;
+            grindPressedSpriteTransform.localEulerAngles = pressedSpriteAngles;
         }
         else if (dir == PLAYER_CONTROLS_SLIDE_DIRECTION.LEFT)
         {
             grindPressedSpriteGO.active = true;
-            v3z.z = 90.0f;
-            grindPressedSpriteTransform.localEulerAngles = v3z;
+            pressedSpriteAngles.z = 90.0f;
+            grindPressedSpriteTransform.localEulerAngles = pressedSpriteAngles;
         }
         else
         {
@@ -872,50 +872,50 @@ public class PlayerInputBase1 : MonoBehaviour
         if (dir == PLAYER_CONTROLS_SLIDE_DIRECTION.UP)
         {
             trickPressedSpriteGO.active = true;
-            v3z.z = 0.0f;
-            trickPressedSpriteTransform.localEulerAngles = v3z;
+            pressedSpriteAngles.z = 0.0f;
+            trickPressedSpriteTransform.localEulerAngles = pressedSpriteAngles;
         }
         else if (dir == PLAYER_CONTROLS_SLIDE_DIRECTION.UP_LEFT)
         {
             trickPressedSpriteGO.active = true;
-            v3z.z = 45.0f;
-            trickPressedSpriteTransform.localEulerAngles = v3z;
+            pressedSpriteAngles.z = 45.0f;
+            trickPressedSpriteTransform.localEulerAngles = pressedSpriteAngles;
         }
         else if (dir == PLAYER_CONTROLS_SLIDE_DIRECTION.UP_RIGHT)
         {
             trickPressedSpriteGO.active = true;
-            v3z.z = 315.0f;
-            trickPressedSpriteTransform.localEulerAngles = v3z;
+            pressedSpriteAngles.z = 315.0f;
+            trickPressedSpriteTransform.localEulerAngles = pressedSpriteAngles;
         }
         else if (dir == PLAYER_CONTROLS_SLIDE_DIRECTION.RIGHT)
         {
             trickPressedSpriteGO.active = true;
-            v3z.z = 270.0f;
-            trickPressedSpriteTransform.localEulerAngles = v3z;
+            pressedSpriteAngles.z = 270.0f;
+            trickPressedSpriteTransform.localEulerAngles = pressedSpriteAngles;
         }
         else if (dir == PLAYER_CONTROLS_SLIDE_DIRECTION.DOWN)
         {
             trickPressedSpriteGO.active = true;
-            v3z.z = 180.0f;
-            trickPressedSpriteTransform.localEulerAngles = v3z;
+            pressedSpriteAngles.z = 180.0f;
+            trickPressedSpriteTransform.localEulerAngles = pressedSpriteAngles;
         }
         else if (dir == PLAYER_CONTROLS_SLIDE_DIRECTION.DOWN_LEFT)
         {
             trickPressedSpriteGO.active = true;
-            v3z.z = 135.0f;
-            trickPressedSpriteTransform.localEulerAngles = v3z;
+            pressedSpriteAngles.z = 135.0f;
+            trickPressedSpriteTransform.localEulerAngles = pressedSpriteAngles;
         }
         else if (dir == PLAYER_CONTROLS_SLIDE_DIRECTION.DOWN_RIGHT)
         {
             trickPressedSpriteGO.active = true;
-            v3z.z = 225.0f;
-            trickPressedSpriteTransform.localEulerAngles = v3z;
+            pressedSpriteAngles.z = 225.0f;
+            trickPressedSpriteTransform.localEulerAngles = pressedSpriteAngles;
         }
         else if (dir == PLAYER_CONTROLS_SLIDE_DIRECTION.LEFT)
         {
             trickPressedSpriteGO.active = true;
-            v3z.z = 90.0f;
-            trickPressedSpriteTransform.localEulerAngles = v3z;
+            pressedSpriteAngles.z = 90.0f;
+            trickPressedSpriteTransform.localEulerAngles = pressedSpriteAngles;
         }
         else
         {
